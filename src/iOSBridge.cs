@@ -1,0 +1,41 @@
+using UnityEngine;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// Thin wrappers over native functions. "__Internal" makes the runtime resolve these symbols from
+/// the app binary itself, where the iOS plugin is statically linked.
+/// </summary>
+public class IOSBridge
+{
+    [DllImport("__Internal")]
+    private static extern void startLocationService();
+
+    [DllImport("__Internal")]
+    private static extern void stopLocationService();
+
+    [DllImport("__Internal")]
+    private static extern void authWithFirebase(string strToken);
+
+    [DllImport("__Internal")]
+    private static extern void setUserID(string strUserID);
+
+    public static void _startLocationService()
+    {
+        startLocationService();
+    }
+
+    public static void _stopLocationService()
+    {
+        stopLocationService();
+    }
+
+    public static void _authWithFirebase(string strToken)
+    {
+        authWithFirebase(strToken);
+    }
+
+    public static void _setUserID(string strUserID)
+    {
+        setUserID(strUserID);
+    }
+}
