@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// Thin wrappers over native functions. "__Internal" makes the runtime resolve these symbols from
 /// the app binary itself, where the iOS plugin is statically linked.
 /// </summary>
-public class IOSBridge
+public class IOSBridge : BgLocationService
 {
     [DllImport("__Internal")]
     private static extern void startLocationService();
@@ -37,5 +37,35 @@ public class IOSBridge
     public static void _setUserID(string strUserID)
     {
         setUserID(strUserID);
+    }
+
+    public void start()
+    {
+        _startLocationService();
+    }
+
+    public void stop()
+    {
+        _stopLocationService();
+    }
+
+    public void sendUserID(string userID)
+    {
+        _setUserID(userID);
+    }
+
+    public void sendToken(string token)
+    {
+        _authWithFirebase(token);
+    }
+
+    // The plug-in keeps no locations for the game to read or delete.
+    public string getLocations()
+    {
+        return string.Empty;
+    }
+
+    public void deleteOld(long time)
+    {
     }
 }
