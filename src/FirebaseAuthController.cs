@@ -237,6 +237,7 @@ public class FirebaseAuthController : MonoBehaviour
             // The token is stored only on success; on failure the previously saved value stays.
             PlayerPrefs.SetString("Token", authTask.Result);
             PlayerPrefs.Save();
+            AppController.token = authTask.Result;
         }
     }
 

@@ -114,7 +114,7 @@ public class FirebaseController : MonoBehaviour
     void IdTokenChanged(object sender, System.EventArgs eventArgs)
     {
         FirebaseAuth senderAuth = sender as FirebaseAuth;
-        if (senderAuth == auth && senderAuth.CurrentUser != null && !fetchingToken)
+        if (senderAuth == auth && senderAuth.CurrentUser != null && !AppController.fetchingToken)
         {
             senderAuth.CurrentUser.TokenAsync(false).ContinueWith(
               task => Debug.Log(task.IsCompleted && !task.IsFaulted && !task.IsCanceled ? "Token refreshed" : "Token refresh failed"));

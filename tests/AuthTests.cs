@@ -1,0 +1,119 @@
+using Firebase.Auth;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+public class AuthTests : EngineTest
+{
+    [Fact]
+    public void FirebaseControllerFollowsTheAuthStateAndRefreshesTheTokenUnlessAFetchIsUnderWay()
+    {
+        FirebaseController firebase = Make<FirebaseController>("AppController");
+        int initialized = 0;
+        firebase.OnInitialized.AddListener(() => initialized++);
+        Host.Frame();
+        Assert.Same(FirebaseAuth.DefaultInstance, AppController.auth);
+        Assert.True(AppController.firebaseInitialized);
+        Assert.Equal(1, initialized);
+
+        // A token fetch of the sign-in controller is under way: no refresh of its own.
+        AppController.fetchingToken = true;
+        Host.Call(() => AppController.auth.SignInAnonymouslyAsync());
+        Host.Frame();
+        string userId = AppController.auth.CurrentUser.UserId;
+        Assert.Equal(userId, AppController.userID);
+        Assert.Equal(userId, firebase.localFirebaseUser.UserId);
+        Assert.Equal("true", PlayerPrefs.GetString("Authenticated"));
+        Assert.DoesNotContain("Token refreshed", this.log.ToString());
+
+        AppController.fetchingToken = false;
+        Host.Call(() => AppController.auth.SignOut());
+        Host.Call(() => AppController.auth.SignInAnonymouslyAsync());
+        Host.Frame();
+        Assert.Contains("Signed out " + userId, this.log.ToString());
+        Assert.Contains("Token refreshed", this.log.ToString());
+    }
+
+    [Fact]
+    public void SignsInAnonymouslyThenLinksAnEmailAndSignsInWithItAndByPhone()
+    {
+        GameObject go = MakeAppController();
+        FirebaseAuthController signin = go.GetComponent<FirebaseAuthController>();
+        AppController app = go.GetComponent<AppController>();
+        int logins = 0, linked = 0;
+        signin.OnLogin.AddListener(() => logins++);
+        signin.OnEmailLinking.AddListener(() => linked++);
+        Host.Run(1.2f);
+        string anonymous = AppController.auth.CurrentUser.UserId;
+        Assert.Equal((1, anonymous), (logins, AppController.userID));
+        Assert.Equal(AppController.token, PlayerPrefs.GetString("Token"));
+        Assert.Equal(AppController.auth.CurrentUser.TokenAsync(false).Result, AppController.token);
+
+        string email = anonymous + "@example.org";
+        app.SetEmail(email);
+        app.SetEmailPassword("secret");
+        Host.Call(signin.SigninWithEmail);
+        Host.Frame();
+        Assert.Equal((1, anonymous), (linked, AppController.userID));
+
+        Host.Call(signin.Signout);
+        Host.Call(signin.SigninEmail);
+        Host.Run(0.1f);
+        Assert.Equal((2, anonymous), (logins, AppController.auth.CurrentUser.UserId));
+
+        Host.Call(signin.Signout);
+        app.SetPhoneNumber("+358401234" + logins);
+        Host.Call(signin.SigninWithPhone);
+        app.SetPhoneConfirmationCode(this.SentCode());
+        Host.Call(signin.VerifyReceivedPhoneCode);
+        Host.Run(0.1f);
+        Assert.Equal(3, logins);
+        Assert.NotEqual(anonymous, AppController.userID);
+        Assert.Equal(AppController.auth.CurrentUser.UserId, AppController.userID);
+    }
+
+    [Fact]
+    public void AWrongPasswordOrCodeRaisesOnErrorAndTheErrorScreenShowsIt()
+    {
+        GameObject go = SignIn();
+        FirebaseAuthController signin = go.GetComponent<FirebaseAuthController>();
+        AppController app = go.GetComponent<AppController>();
+        GameObject screen = Make("Screen-Error");
+        screen.AddComponent<ErrorScreen>();
+        GameObject texts = Make("Texts", screen.transform);
+        TMP_Text code = Make<TMP_Text>("Title", texts.transform);
+        TMP_Text message = Make<TMP_Text>("Text", texts.transform);
+        int errors = 0;
+        signin.OnError.AddListener(() => errors++);
+
+        app.SetEmail(AppController.userID + "@example.org");
+        app.SetEmailPassword("secret");
+        Host.Call(signin.LinkEmail);
+        Host.Call(signin.Signout);
+        app.SetEmailPassword("wrong");
+        Host.Call(signin.SigninEmail);
+        Host.Run(0.1f);
+        Assert.True(errors > 0);
+        Assert.Equal("AuthError.WrongPassword: ", code.text);
+        Assert.Contains("WrongPassword", message.text);
+        Assert.Null(AppController.auth.CurrentUser);
+
+        errors = 0;
+        app.SetPhoneNumber("+3584000000");
+        Host.Call(signin.SigninWithPhone);
+        app.SetPhoneConfirmationCode(this.SentCode() == "000000" ? "000001" : "000000");
+        Host.Call(signin.VerifyReceivedPhoneCode);
+        Host.Run(0.1f);
+        Assert.True(errors > 0);
+        Assert.Equal("AuthError.InvalidVerificationCode: ", code.text);
+        Assert.Null(AppController.auth.CurrentUser);
+    }
+
+    // The code that the sign-in stand-in printed as sent.
+    private string SentCode()
+    {
+        string text = this.log.ToString();
+        int at = text.LastIndexOf("[Firebase.Auth] code ");
+        return text.Substring(at + "[Firebase.Auth] code ".Length, 6);
+    }
+}
