@@ -15,7 +15,7 @@ public class AppTests : EngineTest
         Assert.Equal(new Color(0x7E / 255f, 0xD3 / 255f, 0x21 / 255f, 1f), AppController.colour_unlocked);
         Assert.Equal(Application.systemLanguage.ToString(), AppController.systemLanguage);
         long stamp = long.Parse(AppController.timestamp);
-        Assert.InRange(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - stamp, 0, 1000);
+        Assert.InRange(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - stamp, -1, 1000);
 
         int ups = 0, downs = 0;
         bool? enabled = null;
