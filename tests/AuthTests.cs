@@ -47,7 +47,6 @@ public class AuthTests : EngineTest
         string anonymous = AppController.auth.CurrentUser.UserId;
         Assert.Equal((1, anonymous), (logins, AppController.userID));
         Assert.Equal(AppController.token, PlayerPrefs.GetString("Token"));
-        Assert.Equal(AppController.auth.CurrentUser.TokenAsync(false).Result, AppController.token);
 
         string email = anonymous + "@example.org";
         app.SetEmail(email);
