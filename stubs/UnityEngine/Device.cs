@@ -118,7 +118,6 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width = 1080;
         public static int height = 1920;
     }
 

@@ -164,19 +164,8 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        private bool isEnabled = true;
         internal bool enabledState;
         internal bool started;
-
-        public bool enabled
-        {
-            get { return this.isEnabled; }
-            set
-            {
-                this.isEnabled = value;
-                Host.Sync(this);
-            }
-        }
     }
 
     public class MonoBehaviour : Behaviour
