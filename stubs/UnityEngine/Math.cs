@@ -329,11 +329,6 @@ namespace UnityEngine
         {
             return HashCode.Combine(this.r, this.g, this.b, this.a);
         }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", this.r, this.g, this.b, this.a);
-        }
     }
 
     public static class ColorUtility

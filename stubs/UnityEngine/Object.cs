@@ -198,7 +198,6 @@ namespace UnityEngine
         public Transform parent
         {
             get { return this.parentTransform; }
-            set { this.SetParent(value); }
         }
 
         public int childCount
