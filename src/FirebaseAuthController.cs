@@ -137,42 +137,39 @@ public class FirebaseAuthController : MonoBehaviour
 
     public void SigninWithPhoneAsync()
     {
+        // With a user signed in, VerifyReceivedPhoneCode links the phone credential to that user.
         if (AppController.auth.CurrentUser != null)
         {
             Debug.Log("Attempting to link credential to user...");
-            PhoneAuthProvider provider = PhoneAuthProvider.GetInstance(AppController.auth);
         }
-        else
-        {
 
-            PhoneAuthProvider provider = PhoneAuthProvider.GetInstance(AppController.auth);
-            // phoneAuthTimeoutMs (60000 ms, that is 60 s) bounds auto-retrieval, and
-            // codeAutoRetrievalTimeOut fires after it. A null resend token requests a fresh code.
-            provider.VerifyPhoneNumber(
-              AppController.phoneNumber, phoneAuthTimeoutMs, null,
-              verificationCompleted: (credential) =>
-              {
-                  // Auto-retrieval, or instant validation has succeeded (Android only).
-                  // There is no need to input the verification code.
-                  // `credential` can be used instead of calling GetCredential().
-                  Debug.Log("Phone Auth, auto-verification completed");
-                  AppController.auth.SignInWithCredentialAsync(credential).ContinueWith(HandleSigninResult);
-              },
-              verificationFailed: (error) =>
-              {
-                  Debug.Log("Phone Auth, verification failed: " + error);
-              },
-              codeSent: (id, token) =>
-              {
-                  // VerifyReceivedPhoneCode needs this id. A later codeSent replaces it.
-                  phoneAuthVerificationId = id;
-                  Debug.Log("Phone Auth, code sent");
-              },
-              codeAutoRetrievalTimeOut: (id) =>
-              {
-                  Debug.Log("Phone Auth, auto-verification timed out");
-              });
-        }
+        PhoneAuthProvider provider = PhoneAuthProvider.GetInstance(AppController.auth);
+        // phoneAuthTimeoutMs (60000 ms, that is 60 s) bounds auto-retrieval, and
+        // codeAutoRetrievalTimeOut fires after it. A null resend token requests a fresh code.
+        provider.VerifyPhoneNumber(
+          AppController.phoneCountryCode + AppController.phoneNumber, phoneAuthTimeoutMs, null,
+          verificationCompleted: (credential) =>
+          {
+              // Auto-retrieval, or instant validation has succeeded (Android only).
+              // There is no need to input the verification code.
+              // `credential` can be used instead of calling GetCredential().
+              Debug.Log("Phone Auth, auto-verification completed");
+              AppController.auth.SignInWithCredentialAsync(credential).ContinueWith(HandleSigninResult);
+          },
+          verificationFailed: (error) =>
+          {
+              Debug.Log("Phone Auth, verification failed: " + error);
+          },
+          codeSent: (id, token) =>
+          {
+              // VerifyReceivedPhoneCode needs this id. A later codeSent replaces it.
+              phoneAuthVerificationId = id;
+              Debug.Log("Phone Auth, code sent");
+          },
+          codeAutoRetrievalTimeOut: (id) =>
+          {
+              Debug.Log("Phone Auth, auto-verification timed out");
+          });
     }
 
     /// <summary>
@@ -184,7 +181,15 @@ public class FirebaseAuthController : MonoBehaviour
         Credential credential;
 
         credential = provider.GetCredential(phoneAuthVerificationId, AppController.phoneConfirmationCode);
-        AppController.auth.SignInWithCredentialAsync(credential).ContinueWith(HandleSigninResult);
+        if (AppController.auth.CurrentUser != null)
+        {
+            // Linked as the e-mail credential is, so the user ID stays.
+            AppController.auth.CurrentUser.LinkWithCredentialAsync(credential).ContinueWith(HandleEmailLinkCredential);
+        }
+        else
+        {
+            AppController.auth.SignInWithCredentialAsync(credential).ContinueWith(HandleSigninResult);
+        }
     }
 
     private void HandleEmailLinkCredential(Task authTask)
@@ -201,7 +206,6 @@ public class FirebaseAuthController : MonoBehaviour
     private void HandleSigninResult(Task<FirebaseUser> authTask)
     {
         Debug.Log(authTask + " Sign");
-        LogTaskCompletion(authTask, "Sign-in");
         if (LogTaskCompletion(authTask, "Sign-in"))
         {
             // userID is set before OnLogin and SaveAll so that both see the new ID.

@@ -35,7 +35,7 @@ public class AuthTests : EngineTest
     }
 
     [Fact]
-    public void SignsInAnonymouslyThenLinksAnEmailAndSignsInWithItAndByPhone()
+    public void SignsInAnonymouslyThenLinksAnEmailAndAPhoneAndSignsInWithThem()
     {
         GameObject go = MakeAppController();
         FirebaseAuthController signin = go.GetComponent<FirebaseAuthController>();
@@ -55,24 +55,33 @@ public class AuthTests : EngineTest
         Host.Frame();
         Assert.Equal((1, anonymous), (linked, AppController.userID));
 
+        // Signed in: the code goes to the country code and number joined, and the phone is linked.
+        string phone = anonymous.Substring(0, 9);
+        app.SetPhoneCountryCode("+358");
+        app.SetPhoneNumber(phone);
+        Host.Call(signin.SigninWithPhone);
+        Assert.Contains(" sent to +358" + phone, this.log.ToString());
+        app.SetPhoneConfirmationCode(this.SentCode());
+        Host.Call(signin.VerifyReceivedPhoneCode);
+        Host.Frame();
+        Assert.Equal((2, 1, anonymous), (linked, logins, AppController.auth.CurrentUser.UserId));
+
         Host.Call(signin.Signout);
         Host.Call(signin.SigninEmail);
         Host.Run(0.1f);
         Assert.Equal((2, anonymous), (logins, AppController.auth.CurrentUser.UserId));
 
+        // Signed out, the linked phone signs in to the same user.
         Host.Call(signin.Signout);
-        app.SetPhoneNumber("+358401234" + logins);
         Host.Call(signin.SigninWithPhone);
         app.SetPhoneConfirmationCode(this.SentCode());
         Host.Call(signin.VerifyReceivedPhoneCode);
         Host.Run(0.1f);
-        Assert.Equal(3, logins);
-        Assert.NotEqual(anonymous, AppController.userID);
-        Assert.Equal(AppController.auth.CurrentUser.UserId, AppController.userID);
+        Assert.Equal((3, 2, anonymous), (logins, linked, AppController.userID));
     }
 
     [Fact]
-    public void AWrongPasswordOrCodeRaisesOnErrorAndTheErrorScreenShowsIt()
+    public void AWrongPasswordOrCodeRaisesOnErrorOnceAndTheErrorScreenShowsIt()
     {
         GameObject go = SignIn();
         FirebaseAuthController signin = go.GetComponent<FirebaseAuthController>();
@@ -82,9 +91,22 @@ public class AuthTests : EngineTest
         GameObject texts = Make("Texts", screen.transform);
         TMP_Text code = Make<TMP_Text>("Title", texts.transform);
         TMP_Text message = Make<TMP_Text>("Text", texts.transform);
-        int errors = 0;
+        int errors = 0, linked = 0;
         signin.OnError.AddListener(() => errors++);
+        signin.OnEmailLinking.AddListener(() => linked++);
 
+        // Signed in anonymously, a wrong code links nothing and keeps the user.
+        string anonymous = AppController.userID;
+        app.SetPhoneCountryCode("+358");
+        app.SetPhoneNumber("4000000");
+        Host.Call(signin.SigninWithPhone);
+        app.SetPhoneConfirmationCode(this.WrongCode());
+        Host.Call(signin.VerifyReceivedPhoneCode);
+        Host.Run(0.1f);
+        Assert.Equal((1, 0, anonymous), (errors, linked, AppController.auth.CurrentUser.UserId));
+        Assert.Equal("AuthError.InvalidVerificationCode: ", code.text);
+
+        errors = 0;
         app.SetEmail(AppController.userID + "@example.org");
         app.SetEmailPassword("secret");
         Host.Call(signin.LinkEmail);
@@ -92,18 +114,17 @@ public class AuthTests : EngineTest
         app.SetEmailPassword("wrong");
         Host.Call(signin.SigninEmail);
         Host.Run(0.1f);
-        Assert.True(errors > 0);
+        Assert.Equal(1, errors);
         Assert.Equal("AuthError.WrongPassword: ", code.text);
         Assert.Contains("WrongPassword", message.text);
         Assert.Null(AppController.auth.CurrentUser);
 
         errors = 0;
-        app.SetPhoneNumber("+3584000000");
         Host.Call(signin.SigninWithPhone);
-        app.SetPhoneConfirmationCode(this.SentCode() == "000000" ? "000001" : "000000");
+        app.SetPhoneConfirmationCode(this.WrongCode());
         Host.Call(signin.VerifyReceivedPhoneCode);
         Host.Run(0.1f);
-        Assert.True(errors > 0);
+        Assert.Equal(1, errors);
         Assert.Equal("AuthError.InvalidVerificationCode: ", code.text);
         Assert.Null(AppController.auth.CurrentUser);
     }
@@ -114,5 +135,10 @@ public class AuthTests : EngineTest
         string text = this.log.ToString();
         int at = text.LastIndexOf("[Firebase.Auth] code ");
         return text.Substring(at + "[Firebase.Auth] code ".Length, 6);
+    }
+
+    private string WrongCode()
+    {
+        return this.SentCode() == "000000" ? "000001" : "000000";
     }
 }

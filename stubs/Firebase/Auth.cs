@@ -1,6 +1,6 @@
 // Stand-in for Firebase Authentication, a sign-in service that is not rebuilt here: accounts live in
-// memory for this process. Anonymous, e-mail (sign-in and linking) and phone sign-in; the phone
-// code is printed instead of sent.
+// memory for this process. Anonymous, e-mail and phone sign-in and linking; the phone code is
+// printed instead of sent.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -109,9 +109,21 @@ namespace Firebase.Auth
             return Task.FromResult(this.token);
         }
 
-        // Adds the e-mail and password of the credential to this user.
+        // Adds the e-mail and password, or the phone number, of the credential to this user.
         public Task<FirebaseUser> LinkWithCredentialAsync(Credential credential)
         {
+            if (credential.verificationId != null)
+            {
+                string phone = FirebaseAuth.VerifiedPhone(credential);
+                if (phone == null)
+                {
+                    return FirebaseAuth.Fail(AuthError.InvalidVerificationCode);
+                }
+                FirebaseAuth.phoneUsers[phone] = this;
+                this.IsAnonymous = false;
+                this.providers.Add(new FirebaseUser { ProviderId = "phone", IsAnonymous = false });
+                return Task.FromResult(this);
+            }
             AuthError? error = FirebaseAuth.CheckEmailCredential(credential);
             if (error == null && FirebaseAuth.passwords.ContainsKey(credential.email))
             {
@@ -133,7 +145,7 @@ namespace Firebase.Auth
     {
         private static readonly Dictionary<string, FirebaseAuth> instances = new Dictionary<string, FirebaseAuth>();
         internal static readonly Dictionary<string, (FirebaseUser user, string password)> passwords = new Dictionary<string, (FirebaseUser, string)>();
-        private static readonly Dictionary<string, FirebaseUser> phoneUsers = new Dictionary<string, FirebaseUser>();
+        internal static readonly Dictionary<string, FirebaseUser> phoneUsers = new Dictionary<string, FirebaseUser>();
 
         public event EventHandler StateChanged;
         public event EventHandler IdTokenChanged;
@@ -170,13 +182,14 @@ namespace Firebase.Auth
         {
             if (credential.verificationId != null)
             {
-                if (!PhoneAuthProvider.sessions.TryGetValue(credential.verificationId, out var session) || session.code != credential.code)
+                string phone = VerifiedPhone(credential);
+                if (phone == null)
                 {
                     return Fail(AuthError.InvalidVerificationCode);
                 }
-                if (!phoneUsers.TryGetValue(session.phone, out FirebaseUser phoneUser))
+                if (!phoneUsers.TryGetValue(phone, out FirebaseUser phoneUser))
                 {
-                    phoneUser = phoneUsers[session.phone] = new FirebaseUser { ProviderId = "phone", IsAnonymous = false };
+                    phoneUser = phoneUsers[phone] = new FirebaseUser { ProviderId = "phone", IsAnonymous = false };
                 }
                 return this.SignIn(phoneUser);
             }
@@ -208,6 +221,13 @@ namespace Firebase.Auth
             this.CurrentUser = user;
             this.StateChanged?.Invoke(this, EventArgs.Empty);
             this.IdTokenChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        // The phone number of a phone credential whose code is the one sent, else null.
+        internal static string VerifiedPhone(Credential credential)
+        {
+            bool sent = PhoneAuthProvider.sessions.TryGetValue(credential.verificationId, out var session);
+            return sent && session.code == credential.code ? session.phone : null;
         }
 
         internal static AuthError? CheckEmailCredential(Credential credential)
