@@ -52,6 +52,9 @@ public class DeviceLocationController : MonoBehaviour
 
     IEnumerator InitializeLocationService()
     {
+        // Started first: the status stays Stopped until Start is called.
+        Input.location.Start();
+
         // Up to 600 one-second waits, about ten minutes, while the status stays Initializing.
         int maxWait = 600;
 
@@ -74,10 +77,6 @@ public class DeviceLocationController : MonoBehaviour
             Debug.Log("Unable to determine device location");
             yield break;
         }
-        
-        // Start is called only here, after the wait; a Stopped status ends the loop at once, so
-        // this is reached.
-        Input.location.Start();
 
         Debug.Log("Access granted and location value could be retrieved");
 

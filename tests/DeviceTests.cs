@@ -21,7 +21,6 @@ public class DeviceTests : EngineTest
     public void LocationAndCompassReachAppControllerAndThePanelsShowThem()
     {
         Input.location.isEnabledByUser = true;
-        Input.location.status = LocationServiceStatus.Initializing;
         Input.location.lastData = new LocationInfo { latitude = 60.17f, longitude = 24.94f, altitude = 12f, horizontalAccuracy = 5f, timestamp = 1765700000 };
         Input.compass.trueHeading = 359.2f;
         Input.compass.magneticHeading = 350f;
@@ -41,12 +40,12 @@ public class DeviceTests : EngineTest
         Debugger debugger = Make<Debugger>("Debugger");
         debugger.userID = Make<Text>("User");
 
+        // Started, the service initializes until the device reports it running.
         Host.Run(1.5f);
-        Assert.Equal(0, ready);
-        Input.location.status = LocationServiceStatus.Stopped;
+        Assert.Equal((0, LocationServiceStatus.Initializing), (ready, Input.location.status));
+        Input.location.status = LocationServiceStatus.Running;
         Host.Run(1.1f);
         Assert.Equal(1, ready);
-        Assert.Equal(LocationServiceStatus.Running, Input.location.status);
         Assert.Equal(SystemInfo.deviceUniqueIdentifier, AppController.deviceUniqueIdentifier);
         Assert.Equal((60.17f, 24.94f, 12f, 5f, 1765700000d), (AppController.currentLatitude, AppController.currentLongitude, AppController.altitude, AppController.horizontalAccuracy, AppController.lastLocationTimestamp));
         Assert.True(Input.compass.enabled);
@@ -67,14 +66,15 @@ public class DeviceTests : EngineTest
         Assert.Equal(1, none);
 
         Input.location.isEnabledByUser = true;
-        Input.location.status = LocationServiceStatus.Initializing;
+        Input.location.lastData = new LocationInfo { latitude = -33.9f };
         DeviceLocationController failing = Make<DeviceLocationController>("AppController");
         failing.OnLocationFail.AddListener(() => failed++);
         failing.OnLocationServiceReady.AddListener(() => ready++);
         Host.Frame();
         Input.location.status = LocationServiceStatus.Failed;
         Host.Run(1.1f);
-        Assert.Equal((1, 0, LocationServiceStatus.Failed), (failed, ready, Input.location.status));
+        Assert.Equal((1, 0), (failed, ready));
+        Assert.NotEqual(-33.9f, AppController.currentLatitude);
     }
 
     [Fact]

@@ -68,9 +68,13 @@ namespace UnityEngine
         public LocationServiceStatus status;
         public LocationInfo lastData;
 
+        // A stopped service starts initializing; Running or Failed is the device's answer, set by the caller.
         public void Start()
         {
-            this.status = LocationServiceStatus.Running;
+            if (this.status == LocationServiceStatus.Stopped)
+            {
+                this.status = LocationServiceStatus.Initializing;
+            }
         }
     }
 
