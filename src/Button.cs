@@ -220,10 +220,12 @@ public class Button : MonoBehaviour
 
                 // Piilota loput interface valikon napit
                 this.appController.SetButtonInterfaceEnable(false);
-                // This assumes a parent exists. parentAnimator is null for top-level buttons that
-                // have a targetScreen.
-                this.parentAnimator.SetBool("Hide", false);
-                this.parentAnimator.SetBool("Outher", true);
+                // parentAnimator is null for top-level buttons.
+                if (this.parentAnimator)
+                {
+                    this.parentAnimator.SetBool("Hide", false);
+                    this.parentAnimator.SetBool("Outher", true);
+                }
             }
 
             // Jälkimmäinen taso
@@ -237,22 +239,6 @@ public class Button : MonoBehaviour
 
                 // Every sibling must have an Animator, or GetComponent returns null and SetBool
                 // throws.
-                foreach (Transform child in this.transform.parent)
-                {
-                    Animator childAnimator = child.GetComponent<Animator>();
-                    childAnimator.SetBool("Hide", true);
-                }
-
-                this.animator.SetBool("Outher", false);
-                this.animator.SetBool("Hide", false);
-                this.appController.InterfaceUp();
-
-                if (this.parentAnimator)
-                {
-                    this.parentAnimator.SetBool("Hide", true);
-                    this.parentAnimator.SetBool("Outher", false);
-                }
-
                 foreach (Transform child in this.transform.parent)
                 {
                     Animator childAnimator = child.GetComponent<Animator>();

@@ -59,9 +59,9 @@ public class DatabaseUserInterfaceScreens : MonoBehaviour
 
     void UserInterfaceScreenUpdate(DataSnapshot dataSnapshot)
     {
-        // screen_Wish is recomputed on every snapshot, but screen_Quest is only ever set to true
-        // here and is not cleared by this class.
+        // Both screen flags are recomputed on every snapshot.
         AppController.screen_Wish = false;
+        AppController.screen_Quest = false;
 
         if (dataSnapshot.Children != null)
         {

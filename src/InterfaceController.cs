@@ -209,19 +209,18 @@ public class InterfaceController : MonoBehaviour
     private void QuestBuilder ()
     {
         List<CurrentQuest> currentQuests = this.databaseUserQuest.currentQuests;
-        int stepNumber = 0; 
 
-        // Only the first child of the container is destroyed. Destroy takes effect at the end of
-        // the frame, so the new levels are added beside the old one for now.
-        if (this.button_Quest.transform.GetChild(1).transform.childCount > 0)
+        // Every old level is destroyed. Destroy takes effect at the end of the frame, so the new
+        // levels are added beside the old ones for now.
+        foreach (Transform oldLevel in this.button_Quest.transform.GetChild(1))
         {
-            Destroy(this.button_Quest.transform.GetChild(1).transform.GetChild(0).gameObject);
+            Destroy(oldLevel.gameObject);
         }
 
-        // Each quest gets its own level. stepNumber is not reset between quests, so steps are
-        // counted across all quests.
+        // Each quest gets its own level, with its steps counted from 0.
         foreach (CurrentQuest item in currentQuests)
         {
+            int stepNumber = 0;
             GameObject quest = this.button_Quest;
 
             GameObject level = Instantiate(this._level);

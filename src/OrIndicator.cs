@@ -20,7 +20,7 @@ public class OrIndicator : MonoBehaviour
     /// </summary>
     private int[] metricPrefixDatabaseIndex = new int[] { -18, -15, -12, -9, -6, -3, -2, -1, 0, 1, 2, 3, 6, 9, 12, 15, 18, 21 };
     private string[] metricPrefixDatabase = new string[] { "a", "f", "p", "n", "μ", "m", "c", "d", " ", "da", "h", "k", "M", "G", "T", "P", "E", "N" };
-    private string previousOrValue = "0";
+    private string previousOrValue = string.Empty;
 
     // Events
     public UnityEvent OnScoreUp;
@@ -94,9 +94,9 @@ public class OrIndicator : MonoBehaviour
                 }
             }
 
-            // The event is skipped on the first real value, when the previous value is still "0",
+            // The event is skipped on the first real value, when the previous value is still empty,
             // so the initial load does not count as a score-up.
-            if (string.Compare(this.currentOrValue, this.previousOrValue) != 0 && string.Compare("0", this.previousOrValue) != 0)
+            if (string.Compare(this.currentOrValue, this.previousOrValue) != 0 && string.Compare(string.Empty, this.previousOrValue) != 0)
             {
                 this.OnScoreUp.Invoke();
             }

@@ -28,8 +28,7 @@ public class PanelScreens : MonoBehaviour
     // Update
     void Update()
     {
-        // The mask follows isOn. Off() does not clear isOn, so the mask stays until isOn is
-        // cleared elsewhere.
+        // The mask follows isOn, which ChekForUpdates sets and Off() clears.
         this.maskingPanel.SetActive(this.isOn);
     }
 
@@ -46,6 +45,7 @@ public class PanelScreens : MonoBehaviour
         Debug.Log("OFF");
         this.animator.SetBool("ON", false);
         this.appController.SetButtonInterfaceEnable(true);
+        this.isOn = false;
     }
 
     public void ChekForUpdates ()

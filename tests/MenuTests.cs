@@ -90,7 +90,7 @@ public class MenuTests : EngineTest
         // An outer button without a screen collapses up; its level fans out around it.
         Click(this.quest);
         Assert.True(Is(this.info, "Hide") && !Is(this.quest, "Outher"));
-        Assert.True(ups > 0 && this.ring.GetComponent<Animator>().GetBool("UP"));
+        Assert.True(ups == 1 && this.ring.GetComponent<Animator>().GetBool("UP"));
         Host.Run(0.3f);
         Assert.True(Is(this.stepA, "Outher") && !Is(this.stepA, "Hide"));
         Assert.Equal(0f, this.quest.GetComponent<TargetJoint2D>().target.y);
@@ -147,7 +147,12 @@ public class MenuTests : EngineTest
         Host.Run(0.6f);
         Assert.Equal(2, this.ring.GetComponent<Animator>().GetInteger("ActiveButtons"));
 
-        this.menu.SetBool("ON", false);
+        // A top-level button with a screen opens it, hides the menu and raises OnClick.
+        int clicks = 0;
+        this.info.targetScreen = this.panel.screen_Wish;
+        this.info.OnClick.AddListener(() => clicks++);
+        Click(this.info);
+        Assert.Equal((true, 1, false), (this.panel.screen_Wish.activeSelf, clicks, this.menu.GetBool("ON")));
         Host.Call(this.panel.Off);
         Assert.True(this.menu.GetBool("ON"));
 

@@ -129,15 +129,20 @@ public class ServerTests : EngineTest
         Host.Run(0.1f);
         Assert.False(panel.screen_Quest.activeSelf);
 
+        // The quest screen without text left no request behind: the wish screen opens alone.
         Server(this.profile + "interface/screen", Node(("id", "Screen-Wish"), ("title", "Wish"), ("text", "Make a wish")));
         Host.Run(0.1f);
-        Assert.True(panel.screen_Wish.activeSelf);
+        Assert.Equal((true, false), (panel.screen_Wish.activeSelf, panel.screen_Quest.activeSelf));
         Assert.Equal(("Wish", "Make a wish"), (ScreenText(panel.screen_Wish, 0), ScreenText(panel.screen_Wish, 1)));
         Assert.True(panel.maskingPanel.activeSelf);
+
+        Host.Call(panel.Off);
+        Host.Frame();
+        Assert.False(panel.maskingPanel.activeSelf);
     }
 
     [Fact]
-    public void QuestsBuildALevelWithOneButtonAStepLockedBeforeTheCurrentAndHiddenAfter()
+    public void QuestsBuildALevelEachWithOneButtonAStepLockedBeforeTheCurrentAndHiddenAfter()
     {
         DatabaseUserQuest quests = Make<DatabaseUserQuest>("Database");
         Make<AppController>("AppController");
@@ -158,12 +163,17 @@ public class ServerTests : EngineTest
 
         Server("Quests/q1", Node(("Title", "Lost keys"), ("Text", "Find them"), ("createdBy", "server"),
             ("Steps", Node(("0", Node(("Name", "Park"), ("Text", "Look in the park"))), ("1", Node(("Name", "Cafe"), ("Text", "Ask at the cafe"))), ("2", Node(("Name", "Home"), ("Text", "Go home")))))));
-        Server(this.profile + "inventory/quests/current", Node(("0", Node(("id", "q1"), ("step", 1)))));
+        Server("Quests/q2", Node(("Title", "Lost cat"), ("Steps", Node(("0", Node(("Name", "Yard"), ("Text", "Look in the yard")))))));
+        Server(this.profile + "inventory/quests/current", Node(("0", Node(("id", "q1"), ("step", 1))), ("1", Node(("id", "q2"), ("step", 0)))));
+        Host.Run(1.2f);
+        // A rebuild replaces every old level.
+        Host.Call(quests.ReadUserQuest);
         Host.Run(1.2f);
 
-        CurrentQuest quest = Assert.Single(quests.currentQuests);
+        Assert.Equal(2, quests.currentQuests.Count);
+        CurrentQuest quest = quests.currentQuests[0];
         Assert.Equal(("q1", 1, "Lost keys", "Find them", "server", 3), (quest.name, quest.step, quest.title, quest.text, quest.createdBy, quest.steps.Count));
-        Assert.Equal(1, questButton.transform.GetChild(1).childCount);
+        Assert.Equal(2, questButton.transform.GetChild(1).childCount);
         Transform level = questButton.transform.GetChild(1).GetChild(0);
         Assert.Equal(3, level.GetChild(0).childCount);
         Button[] steps = { level.GetChild(1).GetChild(0).GetComponent<Button>(), level.GetChild(1).GetChild(1).GetComponent<Button>(), level.GetChild(1).GetChild(2).GetComponent<Button>() };
@@ -172,17 +182,23 @@ public class ServerTests : EngineTest
         Assert.Same(ui.questScreen, steps[1].targetScreen);
         Assert.Equal(("Cafe", "Ask at the cafe"), (steps[1].targetScreenTitle, steps[1].targetScreenText));
         Assert.Equal("Cafe", steps[1].transform.GetChild(0).GetChild(0).GetComponent<TMP_Text>().text);
+
+        // The second quest counts its steps from 0: its first step is the current one.
+        Button yard = questButton.transform.GetChild(1).GetChild(1).GetChild(1).GetChild(0).GetComponent<Button>();
+        Assert.Equal((true, true), (yard.isAvailable, yard.gameObject.activeSelf));
     }
 
     [Fact]
-    public void TheScoreShowsWithAMetricPrefixAndRaisesOnScoreUpWhenItChanges()
+    public void TheScoreShowsWithAMetricPrefixAndRaisesOnScoreUpWhenItChangesAfterTheFirstLoad()
     {
+        AppController.orValue = string.Empty;
         Make<DatabaseUserStats>("Database");
         OrIndicator score = Make<OrIndicator>("Score");
         TMP_Text text = score.gameObject.AddComponent<TMP_Text>();
         score.gameObject.AddComponent<Animator>();
         int ups = 0;
         score.OnScoreUp.AddListener(() => ups++);
+        Host.Frame();
 
         List<string> shown = new List<string>();
         foreach (object value in new object[] { 999, 1234, 12345, 123456, 1234567, "123456789012345678901" })
