@@ -50,9 +50,10 @@ public class DatabaseTargetLocation : MonoBehaviour
         FirebaseDatabase.DefaultInstance.GetReference("userProfile/" + AppController.userID + "/targetLocation").GetValueAsync()
             .ContinueWith(task =>
             {
-                // A failed read is dropped, leaving the listener as the only source of updates.
+                // A failed read is logged, and the listener stays the source of updates.
                 if (task.IsFaulted)
                 {
+                    Debug.LogError(task.Exception);
                 }
                 else if (task.IsCompleted)
                 {

@@ -47,6 +47,7 @@ public class DatabaseUserInterface : MonoBehaviour
             {
                 if (task.IsFaulted)
                 {
+                    Debug.LogError(task.Exception);
                 }
                 else if (task.IsCompleted)
                 {

@@ -47,6 +47,7 @@ public class DatabaseUserInterfaceScreens : MonoBehaviour
             {
                 if (task.IsFaulted)
                 {
+                    Debug.LogError(task.Exception);
                 }
                 else if (task.IsCompleted)
                 {

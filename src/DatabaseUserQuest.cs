@@ -1,4 +1,5 @@
 using Firebase.Database;
+using Firebase.Extensions;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -52,6 +53,7 @@ public class DatabaseUserQuest : MonoBehaviour
             {
                 if (task.IsFaulted)
                 {
+                    Debug.LogError(task.Exception);
                 }
                 else if (task.IsCompleted)
                 {
@@ -120,10 +122,11 @@ public class DatabaseUserQuest : MonoBehaviour
     {
         FirebaseDatabase.DefaultInstance
         .GetReference("Quests/" + questId)
-        .GetValueAsync().ContinueWith(task =>
+        .GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {
+                Debug.LogError(task.Exception);
             }
             else if (task.IsCompleted)
             {

@@ -49,6 +49,7 @@ public class DatabaseUserStats : MonoBehaviour
             {
                 if (task.IsFaulted)
                 {
+                    Debug.LogError(task.Exception);
                 }
                 else if (task.IsCompleted)
                 {

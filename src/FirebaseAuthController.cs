@@ -9,6 +9,7 @@ using UnityEngine.Events;
 
 using Firebase;
 using Firebase.Auth;
+using Firebase.Extensions;
 using Firebase.Unity.Editor;
 
 /// <summary>
@@ -68,7 +69,7 @@ public class FirebaseAuthController : MonoBehaviour
 
         // The continuation receives the task whether it succeeded or failed; HandleSigninResult
         // sorts that out.
-        return (AppController.auth.SignInAnonymouslyAsync().ContinueWith(HandleSigninResult));
+        return (AppController.auth.SignInAnonymouslyAsync().ContinueWithOnMainThread(HandleSigninResult));
     }
 
     public void SigninWithEmail()
@@ -96,7 +97,7 @@ public class FirebaseAuthController : MonoBehaviour
 
         // These credentials can also be used to sign-in, or reauthenticate.
         Credential credential = EmailAuthProvider.GetCredential(AppController.email, AppController.emailPassword);
-        return AppController.auth.CurrentUser.LinkWithCredentialAsync(credential).ContinueWith(HandleEmailLinkCredential);
+        return AppController.auth.CurrentUser.LinkWithCredentialAsync(credential).ContinueWithOnMainThread(HandleEmailLinkCredential);
     }
 
     public Task SigninEmailAsync()
@@ -104,7 +105,7 @@ public class FirebaseAuthController : MonoBehaviour
         Debug.Log(String.Format("Attempting to sign in as {0}...", AppController.email));
 
         Credential credential = EmailAuthProvider.GetCredential(AppController.email, AppController.emailPassword);
-        return AppController.auth.SignInWithCredentialAsync(credential).ContinueWith(HandleSigninResult);
+        return AppController.auth.SignInWithCredentialAsync(credential).ContinueWithOnMainThread(HandleSigninResult);
     }
 
     // Sign in with email/pass
@@ -118,14 +119,14 @@ public class FirebaseAuthController : MonoBehaviour
 
             // These credentials can also be used to sign-in, or reauthenticate.
             Credential credential = EmailAuthProvider.GetCredential(AppController.email, AppController.emailPassword);
-            return AppController.auth.CurrentUser.LinkWithCredentialAsync(credential).ContinueWith(HandleEmailLinkCredential);
+            return AppController.auth.CurrentUser.LinkWithCredentialAsync(credential).ContinueWithOnMainThread(HandleEmailLinkCredential);
         }
         else
         {
             Debug.Log(String.Format("Attempting to sign in as {0}...", AppController.email));
 
             Credential credential = EmailAuthProvider.GetCredential(AppController.email, AppController.emailPassword);
-            return AppController.auth.SignInWithCredentialAsync(credential).ContinueWith(HandleSigninResult);
+            return AppController.auth.SignInWithCredentialAsync(credential).ContinueWithOnMainThread(HandleSigninResult);
         }
     }
 
@@ -154,11 +155,14 @@ public class FirebaseAuthController : MonoBehaviour
               // There is no need to input the verification code.
               // `credential` can be used instead of calling GetCredential().
               Debug.Log("Phone Auth, auto-verification completed");
-              AppController.auth.SignInWithCredentialAsync(credential).ContinueWith(HandleSigninResult);
+              AppController.auth.SignInWithCredentialAsync(credential).ContinueWithOnMainThread(HandleSigninResult);
           },
           verificationFailed: (error) =>
           {
               Debug.Log("Phone Auth, verification failed: " + error);
+              AppController.errorCode = string.Empty;
+              AppController.errorMessage = error;
+              OnError.Invoke();
           },
           codeSent: (id, token) =>
           {
@@ -184,11 +188,11 @@ public class FirebaseAuthController : MonoBehaviour
         if (AppController.auth.CurrentUser != null)
         {
             // Linked as the e-mail credential is, so the user ID stays.
-            AppController.auth.CurrentUser.LinkWithCredentialAsync(credential).ContinueWith(HandleEmailLinkCredential);
+            AppController.auth.CurrentUser.LinkWithCredentialAsync(credential).ContinueWithOnMainThread(HandleEmailLinkCredential);
         }
         else
         {
-            AppController.auth.SignInWithCredentialAsync(credential).ContinueWith(HandleSigninResult);
+            AppController.auth.SignInWithCredentialAsync(credential).ContinueWithOnMainThread(HandleSigninResult);
         }
     }
 
@@ -230,7 +234,7 @@ public class FirebaseAuthController : MonoBehaviour
         // Cleared again in HandleGetUserToken whatever the outcome.
         AppController.fetchingToken = true;
         // forceRefresh false returns the cached token unless it has expired.
-        AppController.auth.CurrentUser.TokenAsync(false).ContinueWith(HandleGetUserToken);
+        AppController.auth.CurrentUser.TokenAsync(false).ContinueWithOnMainThread(HandleGetUserToken);
     }
 
     private void HandleGetUserToken(Task<string> authTask)

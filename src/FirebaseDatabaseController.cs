@@ -3,6 +3,7 @@ using UnityEngine;
 using Firebase.Unity.Editor;
 using Firebase.Database;
 using Firebase;
+using Firebase.Extensions;
 using System;
 using System.Threading.Tasks;
 using UnityEngine.Events;
@@ -33,7 +34,7 @@ public class FirebaseDatabaseController : MonoBehaviour
     public void InitializeFirebaseDatabase()
     { 
         Debug.Log("InitializeFirebaseDatabase");
-        FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith(task =>
+        FirebaseApp.CheckAndFixDependenciesAsync().ContinueWithOnMainThread(task =>
         {
             // task.Result rethrows if the dependency check itself faulted.
             dependencyStatus = task.Result;

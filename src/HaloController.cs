@@ -79,9 +79,9 @@ public class HaloController : MonoBehaviour {
 
             angleToTarget = pointer.transform.localEulerAngles.y;
 
-            // Eases toward the target angle at about 2 per second of the remaining gap. The
-            // heading is added so the halo stays fixed to the world.
-            haloTarget = Mathf.Lerp(haloTarget, angleToTarget - 90f + compassAngle, Time.deltaTime * 2f);
+            // Eases toward the target angle at about 2 per second of the remaining gap, the
+            // shorter way round. The heading is added so the halo stays fixed to the world.
+            haloTarget = Mathf.LerpAngle(haloTarget, angleToTarget - 90f + compassAngle, Time.deltaTime * 2f);
             mainInterface.localEulerAngles = new Vector3(0, 0, haloTarget);
             compassImage.rectTransform.localEulerAngles = new Vector3(0, 0, compassAngle);
 

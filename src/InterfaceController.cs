@@ -58,7 +58,7 @@ public class InterfaceController : MonoBehaviour
     private Vector2 finger2Position;
     /// <summary>
     /// The threshold is in screen pixels, so any growth larger than a quarter pixel counts as a
-    /// pinch-up.
+    /// pinch-up, and any shrink larger than that as a pinch-down.
     /// </summary>
     private float pinchThreshold = 0.25f;
 
@@ -167,8 +167,8 @@ public class InterfaceController : MonoBehaviour
                 case TouchPhase.Moved:
                     this.newDistance = Vector2.Distance(finger1.position, finger2.position);
 
-                    // These two tests cover every distance. Each Moved frame therefore fires
-                    // either PinchUp or PinchDown. A change of exactly +0.25 falls into PinchDown.
+                    // A change within a quarter pixel either way fires neither PinchUp nor
+                    // PinchDown.
                     if (this.newDistance - this.startDistance > this.pinchThreshold)
                     {
                         if (OnPinchUp != null)
@@ -184,7 +184,7 @@ public class InterfaceController : MonoBehaviour
                         }
                     }
 
-                    if (this.newDistance - this.startDistance < this.pinchThreshold)
+                    if (this.newDistance - this.startDistance < -this.pinchThreshold)
                     {
                         if (OnPinchDown != null)
                         {

@@ -112,10 +112,9 @@ public class InterfaceLevelController : MonoBehaviour
                     {
                         // Make go to rotate around levelParent as anchor.
                         go.transform.localRotation = Quaternion.identity;
-                        // The visible buttons are spread evenly using integer division. For
-                        // example, a count of 3 gives 0, -120 and -240 degrees, while a count of 7
-                        // gives steps of -51 degrees, leaving a gap.
-                        go.transform.localEulerAngles = new Vector3(0, 0, -360 / count * childNumber);
+                        // The visible buttons are spread evenly. For example, a count of 3 gives
+                        // 0, -120 and -240 degrees, and a count of 7 steps of about -51.4 degrees.
+                        go.transform.localEulerAngles = new Vector3(0, 0, -360f / count * childNumber);
 
                         childNumber++;
                     }

@@ -127,6 +127,14 @@ public class AuthTests : EngineTest
         Assert.Equal(1, errors);
         Assert.Equal("AuthError.InvalidVerificationCode: ", code.text);
         Assert.Null(AppController.auth.CurrentUser);
+
+        // A number left empty fails its verification.
+        errors = 0;
+        app.SetPhoneCountryCode("");
+        app.SetPhoneNumber("");
+        Host.Call(signin.SigninWithPhone);
+        Host.Frame();
+        Assert.Equal((1, "", "The phone number is empty."), (errors, code.text, message.text));
     }
 
     // The code that the sign-in stand-in printed as sent.

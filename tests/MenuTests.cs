@@ -130,6 +130,9 @@ public class MenuTests : EngineTest
         this.ui.OnCheckQuest.AddListener(() => checks++);
         AppController.button_Quest = false;
 
+        // A finger that only jitters is no pinch.
+        Pinch(100.1f);
+        Assert.Equal(0, toOrb);
         Pinch(50f);
         Assert.True(toOrb > 0 && this.ui.isOrbInterface);
 

@@ -68,6 +68,11 @@ public class ServerTests : EngineTest
         Assert.Equal("37<sup>O</sup>", temperature.temperatureText.text);
         Assert.Equal(0.37f, temperature.colourPanel.color.r, 3);
 
+        // Turning the phone across north turns the halo the short way.
+        AppController.trueHeading = 350f;
+        Host.Frame();
+        Assert.InRange(halo.mainInterface.localEulerAngles.z, 205f, 210f);
+
         // Within 10 the cones fill and the thin line goes.
         Server(this.profile + "targetLocation/lat", 10.005);
         Host.Frame();

@@ -267,6 +267,13 @@ namespace UnityEngine
             return a + (b - a) * Clamp(t, 0f, 1f);
         }
 
+        // Lerps the shorter way round the circle.
+        public static float LerpAngle(float a, float b, float t)
+        {
+            float delta = ((b - a) % 360f + 540f) % 360f - 180f;
+            return a + delta * Clamp(t, 0f, 1f);
+        }
+
         public static float PingPong(float t, float length)
         {
             float r = t % (length * 2f);
