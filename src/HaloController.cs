@@ -12,7 +12,7 @@ public class HaloController : MonoBehaviour {
     public GameObject player;
     public GameObject pointer;
     public GameObject target;
-    public float earthRadius = (float)6.2965E+4;
+    public float earthRadius = 6.2965E+4f;
 
     [Header("Distances")]
     public float targetDistanceLocal;
@@ -74,9 +74,6 @@ public class HaloController : MonoBehaviour {
             target.transform.eulerAngles = new Vector3(0, targetLocation.x, targetLocation.y);
             pointer.transform.LookAt(target.transform.GetChild(0), pointer.transform.parent.position);
 
-            var iconPointerAngle = pointer.transform.localEulerAngles;
-            var iconTargetRotation = target.transform.localRotation;
-
             angleToTarget = pointer.transform.localEulerAngles.y;
 
             // Eases toward the target angle at about 2 per second of the remaining gap, the
@@ -85,9 +82,9 @@ public class HaloController : MonoBehaviour {
             mainInterface.localEulerAngles = new Vector3(0, 0, haloTarget);
             compassImage.rectTransform.localEulerAngles = new Vector3(0, 0, compassAngle);
 
-            // 57.29578 converts radians to degrees. Example: targetRadius 10 at distance 1 gives
-            // atan(0.1) ≈ 5.71°, fill ≈ 0.032 and alpha ≈ 0.94.
-            haloAngle = (float)(57.29578 * (Mathf.Atan(targetRadius / (targetDistanceLocal * 100))));
+            // Example: targetRadius 10 at distance 1 gives atan(0.1) ≈ 5.71°, fill ≈ 0.032 and
+            // alpha ≈ 0.94.
+            haloAngle = Mathf.Rad2Deg * Mathf.Atan(targetRadius / (targetDistanceLocal * 100));
 
             // atan stays below 90°, so the fill stays below 0.5.
             haloCone[0].fillAmount = (haloAngle / 180);

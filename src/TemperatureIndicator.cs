@@ -30,7 +30,7 @@ public class TemperatureIndicator : MonoBehaviour
         {
             // The temperature is scaled from 0 to 100 down to the 0 to 1 gradient range. For
             // example, 37 becomes 0.37, and values outside the range clamp at the gradient's ends.
-            this.currentTemperature = (float)AppController.temperature/100;
+            this.currentTemperature = AppController.temperature/100;
         }
 
         this.colourPanel.color = this.temperatureColours.Evaluate(this.currentTemperature);
