@@ -33,14 +33,14 @@ public class DatabaseUserQuest : MonoBehaviour
     private void StartListener_UserQuest()
     {
         FirebaseDatabase.DefaultInstance.GetReference("userProfile/" + AppController.userID + "/inventory/quests/current")
-            .ValueChanged += (object sender, ValueChangedEventArgs stats) =>
+            .ValueChanged += (object sender, ValueChangedEventArgs userQuest) =>
             {
-                if (stats.DatabaseError != null)
+                if (userQuest.DatabaseError != null)
                 {
-                    Debug.LogError(stats.DatabaseError.Message);
+                    Debug.LogError(userQuest.DatabaseError.Message);
                     return;
                 }
-                UserQuestUpdate(stats.Snapshot);
+                UserQuestUpdate(userQuest.Snapshot);
             };
     }
 
@@ -162,7 +162,7 @@ public class DatabaseUserQuest : MonoBehaviour
                             string _name = string.Empty;
                             string _text = string.Empty;
 
-                            CurrentQuestStep _steps = new CurrentQuestStep();
+                            CurrentQuestStep _questStep = new CurrentQuestStep();
 
                             foreach (var item3 in dict)
                             {
@@ -175,9 +175,9 @@ public class DatabaseUserQuest : MonoBehaviour
                                     _text = item3.Value.ToString();
                                 }
                             }
-                            _steps.name = _name;
-                            _steps.text = _text;
-                            questSteps.Add(_steps);
+                            _questStep.name = _name;
+                            _questStep.text = _text;
+                            questSteps.Add(_questStep);
                         }
                         _quest.steps = new List<CurrentQuestStep>(questSteps);
                     }
